@@ -15,7 +15,7 @@ GameStats.SetInt(EnumGameStats.EnemyCount, args.Length > 2 ? int.Parse(args[2]) 
 
 // One biome whose enemy groups cover four gamestage tiers (the stage after the first hyphen), and forest wildlife.
 World world = GameManager.Instance.World = new World();
-world.Biomes.biomes[1] = new BiomeDefinition { m_sBiomeName = "pine_forest" };
+world.Biomes.biomes.Add(1, new BiomeDefinition { m_sBiomeName = "pine_forest" });
 var spawnList = new BiomeSpawnEntityGroupList();
 string[] groups = { "ZombiesForest-1", "ZombiesForest-25", "ZombiesForest-50", "ZombiesForest-100", "WildGameForest" };
 for (int i = 0; i < groups.Length; i++) {

@@ -110,12 +110,10 @@ public class DynamicPrefabDecorator {
 }
 
 public class WorldBiomes {
-	public Dictionary<byte, BiomeDefinition> biomes = new Dictionary<byte, BiomeDefinition>();
+	public DictionaryList<byte, BiomeDefinition> biomes = new DictionaryList<byte, BiomeDefinition>();
 
 	public BiomeDefinition GetBiome(byte _id) {
-		BiomeDefinition biome;
-		biomes.TryGetValue(_id, out biome);
-		return biome;
+		return biomes[_id];
 	}
 }
 

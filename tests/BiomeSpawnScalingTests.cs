@@ -24,7 +24,7 @@ public class BiomeSpawnScalingTests {
 		Biome(2, "plains", Group("Zombies-1"), Group("Zombies-20"));
 		Biome(3, "town", Group("Tagged-1", new POITags(1)), Group("Rural-1", _noTags: new POITags(1)));
 		Biome(4, "barren", Group("Nothing-1"));
-		world.Biomes.biomes[5] = new BiomeDefinition { m_sBiomeName = "no_spawn_list" };
+		world.Biomes.biomes.Add(5, new BiomeDefinition { m_sBiomeName = "no_spawn_list" });
 		new WMMBiomeSpawnScaling.WMMBiomeSpawnScaling_Init().InitMod(new Mod());
 	}
 
@@ -142,7 +142,7 @@ public class BiomeSpawnScalingTests {
 	}
 
 	private static void Biome(byte _id, string _name, params BiomeSpawnEntityGroupData[] _groups) {
-		world.Biomes.biomes[_id] = new BiomeDefinition { m_sBiomeName = _name };
+		world.Biomes.biomes.Add(_id, new BiomeDefinition { m_sBiomeName = _name });
 		BiomeSpawningClass.list.Add(_name, new BiomeSpawnEntityGroupList { list = _groups.ToList() });
 	}
 
