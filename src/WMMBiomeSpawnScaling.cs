@@ -117,9 +117,9 @@ public class WMMBiomeSpawnScaling {
 					} else {
 						int? value = obj.GetType().GetField("count").GetValue(obj) as int?;
 						UInt64? value2 = obj.GetType().GetField("delayWorldTime").GetValue(obj) as UInt64?;
-						// A group needs spawning if its count is under the scaled limit or its
-						// respawn delay has passed.
-						if ((value != null && value < WMMBiomeSpawnScaling.GetPOISpawnCount(biomeSpawnEntityGroupDataList[i].maxCount, WMMBiomeSpawnScaling.ChunkPOIs[__instance.chunk.Key], __instance.chunk.Key, text)) || (value2 != null && value2 <= _worldTime)) {
+						// A group needs spawning if its count is under the scaled limit or a
+						// pending respawn delay (not zero) has passed.
+						if ((value != null && value < WMMBiomeSpawnScaling.GetPOISpawnCount(biomeSpawnEntityGroupDataList[i].maxCount, WMMBiomeSpawnScaling.ChunkPOIs[__instance.chunk.Key], __instance.chunk.Key, text)) || (value2 != null && value2 != 0 && value2 <= _worldTime)) {
 							flag = true;
 						}
 					}
@@ -192,9 +192,10 @@ public class WMMBiomeSpawnScaling {
 
 									EDaytime daytime = ___world.IsDaytime() ? EDaytime.Day : EDaytime.Night;
 									GameRandom gameRandom = ((WorldBase)___world).GetGameRandom();
+									var ePOITags = _chunkBiomeSpawnData.poiTags;
 									if (!_chunkBiomeSpawnData.checkedPOITags) {
 										_chunkBiomeSpawnData.checkedPOITags = true;
-										var ePOITags = POITags.none;
+										ePOITags = POITags.none;
 										Vector3i worldPos = _chunkBiomeSpawnData.chunk.GetWorldPos();
 										// Queries POIs inside the area inset by 16 on each side,
 										// from an 80-unit span starting at the chunk's world
@@ -207,22 +208,22 @@ public class WMMBiomeSpawnScaling {
 
 
 										_chunkBiomeSpawnData.poiTags = ePOITags;
-										bool flag2 = ePOITags.IsEmpty;
-										for (int m = 0; m < biomeSpawnEntityGroupDataList.Count; m++) {
-											BiomeSpawnEntityGroupData data = biomeSpawnEntityGroupDataList[m];
+									}
+									// The POI tags are found once per chunk; the flags are set
+									// afresh each call, as the list follows the party's tier.
+									_chunkBiomeSpawnData.groupsEnabledFlags = 0;
+									bool flag2 = ePOITags.IsEmpty;
+									for (int m = 0; m < biomeSpawnEntityGroupDataList.Count; m++) {
+										BiomeSpawnEntityGroupData data = biomeSpawnEntityGroupDataList[m];
 
-											// A group qualifies if it needs no POI tags or shares
-											// one with nearby POIs, and its excluded tags, when
-											// any exist and the area has POI tags, match none of
-											// them.
-											if ((data.POITags.IsEmpty || data.POITags.Test_AnySet(ePOITags)) && ((!(!flag2 && !data.noPOITags.IsEmpty)) || !data.noPOITags.Test_AnySet(ePOITags))) {
-												// Bit m marks group m as allowed for this chunk, so
-												// only the first 32 groups can ever be enabled.
-												// These flags are set once per chunk and reused with
-												// the group indexes of later calls, so they assume
-												// the filtered list keeps the same order.
-												_chunkBiomeSpawnData.groupsEnabledFlags |= 1 << m;
-											}
+										// A group qualifies if it needs no POI tags or shares
+										// one with nearby POIs, and its excluded tags, when
+										// any exist and the area has POI tags, match none of
+										// them.
+										if ((data.POITags.IsEmpty || data.POITags.Test_AnySet(ePOITags)) && ((!(!flag2 && !data.noPOITags.IsEmpty)) || !data.noPOITags.Test_AnySet(ePOITags))) {
+											// Bit m marks group m of this call's list as allowed,
+											// so only the first 32 groups can ever be enabled.
+											_chunkBiomeSpawnData.groupsEnabledFlags |= 1 << m;
 										}
 									}
 

@@ -16,7 +16,7 @@ public class BiomeSpawnScalingTests {
 		EntityClass.list.Add(1, new EntityClass { bIsEnemyEntity = true });
 		EntityClass.list.Add(2, new EntityClass { bIsEnemyEntity = true });
 		EntityClass.list.Add(3, new EntityClass());
-		EntityGroups.list["Zombies-1"] = EntityGroups.list["Tagged-1"] = EntityGroups.list["Rural-1"] = new() { 1 };
+		EntityGroups.list["Zombies-1"] = EntityGroups.list["Tagged-1"] = EntityGroups.list["Tagged-20"] = EntityGroups.list["Rural-1"] = new() { 1 };
 		EntityGroups.list["Zombies-20"] = EntityGroups.list["Zombies-50"] = new() { 2 };
 		EntityGroups.list["WildGameForest"] = new() { 3 };
 		// Every spawn list is in place before the first IsSpawnNeeded, which parses their stages once.
@@ -24,6 +24,7 @@ public class BiomeSpawnScalingTests {
 		Biome(2, "plains", Group("Zombies-1"), Group("Zombies-20"));
 		Biome(3, "town", Group("Tagged-1", new POITags(1)), Group("Rural-1", _noTags: new POITags(1)));
 		Biome(4, "barren", Group("Nothing-1"));
+		Biome(6, "village", Group("Rural-1", _noTags: new POITags(1)), Group("Tagged-20", new POITags(1)));
 		world.Biomes.biomes.Add(5, new BiomeDefinition { m_sBiomeName = "no_spawn_list" });
 		new WMMBiomeSpawnScaling.WMMBiomeSpawnScaling_Init().InitMod(new Mod());
 	}
@@ -119,6 +120,14 @@ public class BiomeSpawnScalingTests {
 		Spawn(country);
 		Assert.Equal((1, 0), (town.GetEntitiesSpawned("Tagged-1_Any"), town.GetEntitiesSpawned("Rural-1_Any")));
 		Assert.Equal((0, 1), (country.GetEntitiesSpawned("Tagged-1_Any"), country.GetEntitiesSpawned("Rural-1_Any")));
+		// The party's tier changes the filtered groups; the tag rules follow the groups, not their old places.
+		var village = Area(220, 6, 1);
+		Building(new Vector3(220 * 16 + 40, 5, 40), new POITags(1));
+		village.IsSpawnNeeded(world.Biomes, world.worldTime);
+		Spawn(village);
+		world.GetPlayers().Last().gameStage = 20;
+		Spawn(village);
+		Assert.Equal((0, 1), (village.GetEntitiesSpawned("Rural-1_Any"), village.GetEntitiesSpawned("Tagged-20_Any")));
 	}
 
 	[Fact]
