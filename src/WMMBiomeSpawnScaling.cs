@@ -46,7 +46,6 @@ public class WMMBiomeSpawnScaling {
 			if ((System.DateTime.Now.Second == 0) && (WMMBiomeSpawnScaling.LastLoggedMinute != System.DateTime.Now.Minute)) {
 				WMMBiomeSpawnScaling.LastLoggedMinute = System.DateTime.Now.Minute;
 				int biomeEnemyCount = 0;
-				int enemyCount = 0;
 				for (int i = GameManager.Instance.World.Entities.list.Count - 1; i >= 0; i--) {
 					Entity entity = GameManager.Instance.World.Entities.list[i];
 					if (entity.IsDead()) {
@@ -166,12 +165,12 @@ public class WMMBiomeSpawnScaling {
 
 				if (_isSpawnEnemy || GameStats.GetInt(EnumGameStats.AnimalCount) < GamePrefs.GetInt(EnumGamePrefs.MaxSpawnedAnimals)) {
 					bool flag = false;
-					List<EntityPlayer> players = ((WorldBase)___world).GetPlayers();
+					List<EntityPlayer> players = ___world.GetPlayers();
 					for (int j = 0; j < players.Count; j++) {
 						EntityPlayer entityPlayer = players[j];
 						// Only players whose 80 by 80 square around them overlaps the spawn area
 						// let it spawn.
-						if (((EntityAlive)entityPlayer).Spawned && new Rect(entityPlayer.position.x - 40f, entityPlayer.position.z - 40f, 80f, 80f).Overlaps(_chunkBiomeSpawnData.area)) {
+						if (entityPlayer.Spawned && new Rect(entityPlayer.position.x - 40f, entityPlayer.position.z - 40f, 80f, 80f).Overlaps(_chunkBiomeSpawnData.area)) {
 							flag = true;
 							break;
 						}
@@ -191,7 +190,7 @@ public class WMMBiomeSpawnScaling {
 									List<BiomeSpawnEntityGroupData> biomeSpawnEntityGroupDataList = WMMBiomeSpawnScaling.GetBiomeSpawnEntityGroupData(biomeSpawnEntityGroupList.list, _chunkBiomeSpawnData.chunk, out partyLevel);
 
 									EDaytime daytime = ___world.IsDaytime() ? EDaytime.Day : EDaytime.Night;
-									GameRandom gameRandom = ((WorldBase)___world).GetGameRandom();
+									GameRandom gameRandom = ___world.GetGameRandom();
 									var ePOITags = _chunkBiomeSpawnData.poiTags;
 									if (!_chunkBiomeSpawnData.checkedPOITags) {
 										_chunkBiomeSpawnData.checkedPOITags = true;
@@ -344,13 +343,9 @@ public class WMMBiomeSpawnScaling {
 	public static int GetGamestageFromBounds(float x, float y, float z, string source, bool log = false) {
 
 
-		Vector3 attackingZombieGamestartTestVector = new Vector3(x, y, z);
 		// Players within a 200-unit box centred on the point, 100 each way, form the party.
 		Bounds bounds = new Bounds(
-			new Vector3(
-				attackingZombieGamestartTestVector.x,
-				attackingZombieGamestartTestVector.y,
-				attackingZombieGamestartTestVector.z),
+			new Vector3(x, y, z),
 			new Vector3(200, 200, 200));
 		List<Entity> searchEntitiesList = GameManager.Instance.World.GetEntitiesInBounds(
 			typeof(EntityPlayer),
