@@ -114,11 +114,11 @@ public class WMMBiomeSpawnScaling {
 					if (obj == null) {
 						flag = true;
 					} else {
-						int? value = obj.GetType().GetField("count").GetValue(obj) as int?;
-						UInt64? value2 = obj.GetType().GetField("delayWorldTime").GetValue(obj) as UInt64?;
+						int? count = obj.GetType().GetField("count").GetValue(obj) as int?;
+						UInt64? delayWorldTime = obj.GetType().GetField("delayWorldTime").GetValue(obj) as UInt64?;
 						// A group needs spawning if its count is under the scaled limit or a
 						// pending respawn delay (not zero) has passed.
-						if ((value != null && value < WMMBiomeSpawnScaling.GetPOISpawnCount(biomeSpawnEntityGroupDataList[i].maxCount, WMMBiomeSpawnScaling.ChunkPOIs[__instance.chunk.Key], __instance.chunk.Key, text)) || (value2 != null && value2 != 0 && value2 <= _worldTime)) {
+						if ((count != null && count < WMMBiomeSpawnScaling.GetPOISpawnCount(biomeSpawnEntityGroupDataList[i].maxCount, WMMBiomeSpawnScaling.ChunkPOIs[__instance.chunk.Key], __instance.chunk.Key, text)) || (delayWorldTime != null && delayWorldTime != 0 && delayWorldTime <= _worldTime)) {
 							flag = true;
 						}
 					}
@@ -164,23 +164,23 @@ public class WMMBiomeSpawnScaling {
 				}
 
 				if (_isSpawnEnemy || GameStats.GetInt(EnumGameStats.AnimalCount) < GamePrefs.GetInt(EnumGamePrefs.MaxSpawnedAnimals)) {
-					bool flag = false;
+					bool playerNearby = false;
 					List<EntityPlayer> players = ___world.GetPlayers();
 					for (int j = 0; j < players.Count; j++) {
 						EntityPlayer entityPlayer = players[j];
 						// Only players whose 80 by 80 square around them overlaps the spawn area
 						// let it spawn.
 						if (entityPlayer.Spawned && new Rect(entityPlayer.position.x - 40f, entityPlayer.position.z - 40f, 80f, 80f).Overlaps(_chunkBiomeSpawnData.area)) {
-							flag = true;
+							playerNearby = true;
 							break;
 						}
 					}
-					if (flag) {
+					if (playerNearby) {
 						// Enemies spawn 28 to 54 units from players, animals 48 to 70.
-						int num = _isSpawnEnemy ? 28 : 48;
-						int num2 = _isSpawnEnemy ? 54 : 70;
+						int minDistance = _isSpawnEnemy ? 28 : 48;
+						int maxDistance = _isSpawnEnemy ? 54 : 70;
 						Vector3 vector;
-						if (___world.GetRandomSpawnPositionInAreaMinMaxToPlayers(_chunkBiomeSpawnData.area, num, num2, true, out vector)) {
+						if (___world.GetRandomSpawnPositionInAreaMinMaxToPlayers(_chunkBiomeSpawnData.area, minDistance, maxDistance, true, out vector)) {
 							BiomeDefinition biome = ___world.Biomes.GetBiome(_chunkBiomeSpawnData.biomeId);
 							if (biome != null) {
 								BiomeSpawnEntityGroupList biomeSpawnEntityGroupList = BiomeSpawningClass.list[biome.m_sBiomeName];
@@ -314,19 +314,19 @@ public class WMMBiomeSpawnScaling {
 
 	private static void LoadBiomeGamestages() {
 		if (!WMMBiomeSpawnScaling.GamestagesParsed) {
-			foreach (string spawn in BiomeSpawningClass.list.Dict.Keys) {
-				var bioom = BiomeSpawningClass.list[spawn];
-				foreach (BiomeSpawnEntityGroupData biome in bioom.list) {
-					if (!WMMCore.BiomeSpawnGamestages.ContainsKey(biome.entityGroupRefName)) {
+			foreach (string biomeName in BiomeSpawningClass.list.Dict.Keys) {
+				var biomeSpawnEntityGroupList = BiomeSpawningClass.list[biomeName];
+				foreach (BiomeSpawnEntityGroupData groupData in biomeSpawnEntityGroupList.list) {
+					if (!WMMCore.BiomeSpawnGamestages.ContainsKey(groupData.entityGroupRefName)) {
 						var lastStage = 1;
 						// The number after the first hyphen in a group name is its gamestage;
 						// names without one default to 1. A failed parse leaves lastStage at 0,
 						// since TryParse zeroes its out value.
-						if (biome.entityGroupRefName.Contains("-") && biome.entityGroupRefName.Split('-').Length > 1 && int.TryParse(biome.entityGroupRefName.Split('-')[1], out lastStage)) {
+						if (groupData.entityGroupRefName.Contains("-") && groupData.entityGroupRefName.Split('-').Length > 1 && int.TryParse(groupData.entityGroupRefName.Split('-')[1], out lastStage)) {
 
 						}
 
-						WMMCore.BiomeSpawnGamestages.Add(biome.entityGroupRefName, lastStage);
+						WMMCore.BiomeSpawnGamestages.Add(groupData.entityGroupRefName, lastStage);
 					}
 				}
 			}
@@ -407,10 +407,10 @@ public class WMMBiomeSpawnScaling {
 		Log.Out("BiomeSpawnMultiplier : " + biomeSpawnMultiplier);
 		// Example: maxCount 5, 4 buildings, multiplier 3 gives 5 + 4 * 3 = 17 before the cap.
 		var returnCount = maxCount + (int)poiCount * biomeSpawnMultiplier;
-		int maxZombieCount = GameStats.GetInt(EnumGameStats.EnemyCount);
+		int enemyCount = GameStats.GetInt(EnumGameStats.EnemyCount);
 		float percentage = 0f;
-		if (maxZombieCount > 0)
-			percentage = maxZombieCount >= GetMaxZombies() ? 1 : maxZombieCount / (float)GetMaxZombies();
+		if (enemyCount > 0)
+			percentage = enemyCount >= GetMaxZombies() ? 1 : enemyCount / (float)GetMaxZombies();
 		// The cap shrinks as the enemy population fills: with a maximum of 60 and 30 enemies
 		// alive, percentage is 0.5 and the cap is 60 / 6 * 0.5 = 5. Integer division happens
 		// before the multiply, so a maximum below 6 gives a cap of 0.
